@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using Xunit;
+namespace PFUtility
+{
+    public class DeviceScanTests
+    {
+        static Guid Usb = new Guid("a5dcbf10-6530-11d2-901f-00c04fb951ed");
+
+        static DeviceScan Scan(params string[] lines)
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, lines);
+            Environment.SetEnvironmentVariable("DEVICES", file);
+            return new DeviceScan(Usb);
+        }
+
+        [Fact]
+        public void ListsTheClassInterfacesByInstanceId()
+        {
+            DeviceScan scan = Scan(Usb + @" USB\A\1", Guid.NewGuid() + @" HID\B", Usb + @" USB\C\2");
+            Assert.Equal(new[] { @"USB\A\1", @"USB\C\2" }, scan.Keys);
+            Assert.Equal(@"\\?\USB#C#2#{" + Usb + "}", scan[@"USB\C\2"].didd.DevicePath);
+        }
+
+        [Fact]
+        public void UnopenedSetGivesEmptyScan()
+        {
+            Environment.SetEnvironmentVariable("DEVICES", null);
+            Assert.Empty(new DeviceScan(Usb));
+        }
+
+        [Fact]
+        public void RepeatedInstanceIdThrows()
+        {
+            Assert.Throws<ArgumentException>(() => Scan(Usb + @" USB\A", Usb + @" USB\A"));
+        }
+    }
+}
