@@ -5,7 +5,7 @@ namespace PFUtility
 {
     public class DeviceScanTests
     {
-        static Guid Usb = new Guid("a5dcbf10-6530-11d2-901f-00c04fb951ed");
+        static Guid Usb = Guid.NewGuid();
 
         static DeviceScan Scan(params string[] lines)
         {
